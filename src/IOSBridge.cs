@@ -1,0 +1,6 @@
+/// <summary>
+/// An empty class with no members or behavior.
+/// </summary>
+public class IOSBridge
+{
+}
