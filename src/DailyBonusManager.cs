@@ -9,7 +9,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Purchasing;
 
 public class DailyBonusManager : MonoBehaviour
 {

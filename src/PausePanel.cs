@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Functionality.Persistency;
 using UnityEngine.UI;
 
 public class PausePanel : MonoBehaviour

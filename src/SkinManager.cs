@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Functionality.SkinBehaviours;
 using UnityEngine;
 
 public class SkinManager : MonoBehaviour

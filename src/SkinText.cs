@@ -1,3 +1,4 @@
+using Functionality.SkinBehaviours;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,0 +1,8 @@
+/*
+ * The messages the warning panel can show.
+ */
+public enum WarningTypes
+{
+    NoInternet,
+    RestoredSuccess,
+}
