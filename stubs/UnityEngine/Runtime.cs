@@ -454,7 +454,10 @@ namespace UnityEngine
             map[source] = go;
             if (source.transform is RectTransform sourceRect)
             {
-                ((RectTransform)go.AddComponent(typeof(RectTransform))).sizeDelta = sourceRect.sizeDelta;
+                var rect = (RectTransform)go.AddComponent(typeof(RectTransform));
+                rect.sizeDelta = sourceRect.sizeDelta;
+                rect.anchorMin = sourceRect.anchorMin;
+                rect.anchorMax = sourceRect.anchorMax;
             }
             map[source.transform] = go.transform;
             go.transform.localPosition = source.transform.localPosition;
@@ -892,6 +895,8 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
+
+        public GameObject[] GetRootGameObjects() => Runtime.roots.ToArray();
     }
 
     public static class SceneManager

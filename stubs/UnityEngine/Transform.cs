@@ -130,14 +130,25 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta;
+        /// <summary>Fractions of the parent's rectangle; the pivot is taken at the centre.</summary>
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
 
         internal RectTransform() { }
 
-        /// <summary>The position relative to the parent (anchors at the parent's pivot).</summary>
+        Vector2 AnchorPoint
+        {
+            get
+            {
+                Vector2 size = parent is RectTransform rect ? rect.sizeDelta : Vector2.zero;
+                return new Vector2(((anchorMin.x + anchorMax.x) / 2 - 0.5f) * size.x, ((anchorMin.y + anchorMax.y) / 2 - 0.5f) * size.y);
+            }
+        }
+
+        /// <summary>The position relative to the anchors' point in the parent.</summary>
         public Vector2 anchoredPosition
         {
-            get => localPosition;
-            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
+            get => (Vector2)localPosition - AnchorPoint;
+            set => localPosition = new Vector3(value.x + AnchorPoint.x, value.y + AnchorPoint.y, localPosition.z);
         }
     }
 }
