@@ -37,13 +37,6 @@ public static class SceneBuilder
         };
         cameraObject.AddComponent<CameraSizeControl>();
 
-        GameManager gameManager = Node("GameManager", null).AddComponent<GameManager>();
-
-        GameObject music = Node("DontDestroyOnloadObject", null, typeof(AudioSource));
-        music.GetComponent<AudioSource>().clip = silence;
-        music.GetComponent<AudioSource>().Play();
-        music.AddComponent<DontDestroyOnloadObject>();
-
         GameObject gridObject = Node("HexGridManager", null);
         HexGridManager grid = gridObject.AddComponent<HexGridManager>();
         SkinnedSprite(Node("Background", gridObject.transform), SkinSprite.SpriteTypes.HexGridBg);
@@ -54,6 +47,14 @@ public static class SceneBuilder
 
         ConnectionManager connectionManager = Node("ConnectionManager", null).AddComponent<ConnectionManager>();
         connectionManager.hexGridManager = grid;
+
+        // After HexGridManager, whose Start spawns a group before a stored mission replaces it.
+        GameManager gameManager = Node("GameManager", null).AddComponent<GameManager>();
+
+        GameObject music = Node("DontDestroyOnloadObject", null, typeof(AudioSource));
+        music.GetComponent<AudioSource>().clip = silence;
+        music.GetComponent<AudioSource>().Play();
+        music.AddComponent<DontDestroyOnloadObject>();
 
         // ---- Canvas ----
         GameObject canvasObject = Panel("Canvas", null);
