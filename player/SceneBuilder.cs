@@ -242,6 +242,18 @@ public static class SceneBuilder
         dailyBonusManager.doubleRVButton = MakeButton("DoubleButton", dailyBonus.transform, dailyBonusManager.OnClickDoubleButton, 200, -200);
         MakeButton("CloseButton", dailyBonus.transform, dailyBonusManager.OnClickCloseButton, 420, 700);
 
+        // ---- pause ----
+        // Before the settings it opens: Escape reaches the pause panel first, which then sees
+        // that settings, not itself, is the newest popup.
+        GameObject pause = Panel("PausePanel", canvas);
+        pause.SetActive(false);
+        PausePanel pausePanel = pause.AddComponent<PausePanel>();
+        MakeButton("ResumeButton", pause.transform, pausePanel.OnClikResumeButton, 0, 200);
+        MakeButton("ReplayButton", pause.transform, pausePanel.OnClickReplayButton, 0, 0);
+        MakeButton("HomeButton", pause.transform, pausePanel.OnClickHomeButton, 0, -200);
+        MakeButton("SettingsButton", pause.transform, pausePanel.OnClikSettingsButton, 0, -400);
+        MakeButton("CloseButton", pause.transform, pausePanel.OnClikCloseButton, 420, 700);
+
         // ---- settings ----
         GameObject settings = Panel("SettingsPanel", canvas);
         settings.SetActive(false);
@@ -259,16 +271,6 @@ public static class SceneBuilder
         MakeButton("TermsButton", settings.transform, settingsPanel.OnClickTOUButton, -200, -600);
         MakeButton("PrivacyButton", settings.transform, settingsPanel.OnClickPPButton, 200, -600);
         MakeButton("CloseButton", settings.transform, panels.CloseSettingsPanel, 420, 700);
-
-        // ---- pause ----
-        GameObject pause = Panel("PausePanel", canvas);
-        pause.SetActive(false);
-        PausePanel pausePanel = pause.AddComponent<PausePanel>();
-        MakeButton("ResumeButton", pause.transform, pausePanel.OnClikResumeButton, 0, 200);
-        MakeButton("ReplayButton", pause.transform, pausePanel.OnClickReplayButton, 0, 0);
-        MakeButton("HomeButton", pause.transform, pausePanel.OnClickHomeButton, 0, -200);
-        MakeButton("SettingsButton", pause.transform, pausePanel.OnClikSettingsButton, 0, -400);
-        MakeButton("CloseButton", pause.transform, pausePanel.OnClikCloseButton, 420, 700);
 
         // ---- warning ----
         GameObject warning = Panel("WarningPanel", canvas);

@@ -488,7 +488,7 @@ namespace UnityEngine
                 bool engine = type.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    bool serialized = field.IsPublic ? !field.IsNotSerialized : field.IsDefined(typeof(SerializeField), false);
+                    bool serialized = field.IsPublic ? !field.IsDefined(typeof(NonSerializedAttribute), false) : field.IsDefined(typeof(SerializeField), false);
                     if (engine || (serialized && !field.IsInitOnly))
                     {
                         if (TryCopy(field.GetValue(source), field.FieldType, engine, map, out object value))
