@@ -62,6 +62,8 @@ public class GameManager : MonoBehaviour
             if (PlayerPrefs.HasKey(HexGridManager.PrefsHexGridString))
             {
                 hexGridManager.RestoreHexGrid();
+                // The undo, saved at each drop, starts from the restored board.
+                hexGridManager.UpdateBackHexGrid(hexGridManager.hexGrid, hexGridManager.nextHexGroup);
                 PanelMngr.ShowWelcomeBack();
             }
         }
