@@ -172,6 +172,7 @@ public static class SceneBuilder
         tips.animator.triggerStates.Add("TipThumbTap", "TipThumb");
         tips.animator.triggerStates.Add("Stop", "Stopped");
         tips.thumb = Icon("Thumb", tutorial.transform).gameObject;
+        Label("Hint", tips.thumb.transform, "the tutorial's hand: drag the group up, then tap it");
         tips.thumb.SetActive(false);
         tips.rotateArrowAnimation = Node("RotateArrow", tutorial.transform);
         tips.rotateArrowAnimation.transform.position = RotatorSpot;
