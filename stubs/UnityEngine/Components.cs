@@ -60,20 +60,17 @@ namespace UnityEngine
         public AudioClip clip;
         public bool mute;
         public bool ignoreListenerVolume;
-        bool playing;
+        public bool isPlaying { get; private set; }
 
-        public bool isPlaying => playing;
-        public void Play() => playing = true;
+        public void Play() => isPlaying = true;
         public void PlayOneShot(AudioClip oneShot) { }
-        public void Pause() => playing = false;
-        public void UnPause() => playing = true;
+        public void Pause() => isPlaying = false;
+        public void UnPause() => isPlaying = true;
     }
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
     }
 
     public sealed class SpriteRenderer : Behaviour

@@ -30,7 +30,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => instanceId;
-        public override string ToString() => name + " (" + GetType().Name + ")";
 
         public static T Instantiate<T>(T original) where T : Object =>
             Runtime.Instantiate(original, null, null);
@@ -80,8 +79,6 @@ namespace UnityEngine
             activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         internal bool InScene => !transform.root.gameObject.isPrefab;
-
-        public GameObject gameObject => this;
 
         public void SetActive(bool value)
         {
@@ -215,7 +212,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();

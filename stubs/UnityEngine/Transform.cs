@@ -15,11 +15,7 @@ namespace UnityEngine
 
         internal Transform() { }
 
-        public Transform parent
-        {
-            get => parentTransform;
-            set => SetParent(value);
-        }
+        public Transform parent => parentTransform;
 
         public Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
@@ -47,9 +43,9 @@ namespace UnityEngine
             set => localRotationValue = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
 
+        /// <summary>Degrees about x, y and z.</summary>
         public Vector3 eulerAngles
         {
-            get => rotation.eulerAngles;
             set => rotation = Quaternion.Euler(value);
         }
 
