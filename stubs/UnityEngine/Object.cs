@@ -262,10 +262,7 @@ namespace UnityEngine
 
     public class YieldInstruction { }
 
-    public sealed class Coroutine : YieldInstruction
-    {
-        internal bool done;
-    }
+    public sealed class Coroutine : YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {

@@ -31,6 +31,7 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public IEnumerator routine;
             public Coroutine handle;
+            public bool done;
             public object waitFor;
             public int frame;
             public double until;
@@ -61,6 +62,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             destroys.Clear();
+            scenes.Clear();
             suspended = 0;
             frame = 0;
             time = realtime = 0;
@@ -213,7 +215,7 @@ namespace UnityEngine
         {
             if (!owner.gameObject.activeNotified)
             {
-                Application.Log("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!",
+                Application.Log("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!",
                                 "", LogType.Error);
                 return null;
             }
@@ -246,7 +248,7 @@ namespace UnityEngine
 
         static void Stop(CoroutineRun run)
         {
-            run.handle.done = true;
+            run.done = true;
             coroutines.Remove(run);
         }
 
@@ -266,7 +268,6 @@ namespace UnityEngine
             WaitForSeconds _ => time >= run.until,
             WaitForSecondsRealtime _ => realtime >= run.until,
             WaitForEndOfFrame _ => false,
-            Coroutine other => other.done,
             _ => run.frame < frame,
         };
 
@@ -274,7 +275,7 @@ namespace UnityEngine
         {
             foreach (CoroutineRun run in coroutines.ToArray())
             {
-                if (run.handle.done)
+                if (run.done)
                 {
                     continue;
                 }
