@@ -87,10 +87,11 @@ public class ConnectionManager : MonoBehaviour
 
     public void RemoveNextHexGroupConnection(GameObject nextHexGroup)
     {
-        if (nextHexGroup.transform.childCount > 2)
+        // The group's connectors are its children from index 2 on, after the hexs and shadows.
+        for (int i = 2; i < nextHexGroup.transform.childCount; i++)
         {
-            // Only the child at index 2 is destroyed; with two or fewer children nothing happens.
-            Destroy(nextHexGroup.transform.GetChild(2).gameObject);
+            connections.Remove(nextHexGroup.transform.GetChild(i).gameObject);
+            Destroy(nextHexGroup.transform.GetChild(i).gameObject);
         }
         
     }

@@ -1,11 +1,13 @@
 /*
  * Shows the time left on the starter offer as days, hours and minutes, but only once GameCount is
  * above zero. The first time the end time is needed, it is set two days after this component was
- * created and kept in PlayerPrefs; later sessions parse the stored value.
+ * created and kept in PlayerPrefs in the invariant culture's format, so later sessions parse the
+ * stored value whatever the device's region.
  */
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using System.Globalization;
 
 public class Countdown : MonoBehaviour
 {
@@ -40,12 +42,12 @@ public class Countdown : MonoBehaviour
         {
             if (PlayerPrefs.HasKey("starterPackEndTime"))
             {
-                endTime = DateTime.Parse(PlayerPrefs.GetString("starterPackEndTime"));
+                endTime = DateTime.Parse(PlayerPrefs.GetString("starterPackEndTime"), CultureInfo.InvariantCulture);
             }
             else
             {
                 endTime = startTime.AddDays(2);
-                PlayerPrefs.SetString("starterPackEndTime", endTime.ToString());
+                PlayerPrefs.SetString("starterPackEndTime", endTime.ToString(CultureInfo.InvariantCulture));
             }
         }
         // With GameCount at zero, endTime keeps its creation-time value, so the result is at or

@@ -122,8 +122,9 @@ public class GameOverManager : MonoBehaviour
             PublishingService.Instance.LogEvent("missionFailed", eventNameThree);
         }
 
-        // Ticks reviveSecondsLeft down once per real second; its value at click time is what the
-        // revive button passes on.
+        // Ticks reviveSecondsLeft down once per real second from 5; its value at click time is
+        // what the revive button passes on.
+        reviveSecondsLeft = 5;
         StartCoroutine(CountRevive());
 
         // A game count of zero also opens the starter pack panel.
@@ -174,8 +175,7 @@ public class GameOverManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts at 5 and only decreases; OnEnable starts the countdown and OnClickReviveButton reads
-    /// the value.
+    /// Set to 5 and counted down by each OnEnable; OnClickReviveButton reads the value.
     /// </summary>
     int reviveSecondsLeft = 5;
     IEnumerator CountRevive()

@@ -25,9 +25,8 @@ public class HUDLayout : MonoBehaviour
             }
             else if (CameraSizeControl.IsLongScreen())
             {
-                // Only the header moves here; the footer keeps its scene position, as the header
-                // does in the plain-screen branches.
                 headerPosition.y = 940f;
+                footerPosition.y = 510f;
             }
             else
             {

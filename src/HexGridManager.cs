@@ -502,7 +502,7 @@ public class HexGridManager : MonoBehaviour
     }
 
     HexGridPos GetBoomPos(){
-        for(int i = row - 1; i > 0; i-=1){
+        for(int i = row - 1; i >= 0; i-=1){
             for(int j = 0; j < column; j+=1){
                 if(hexGrid[j, i] != null && hexGrid[j, i].GetComponent<Hex>().IsHexBomb()){
                     return new HexGridPos(j, i);

@@ -402,7 +402,8 @@ public class HexGroup : MonoBehaviour
 
     /// <summary>
     /// HexGroupControl uses this both to show shadows and to accept a drop. Each tile's snapped
-    /// column must be in range, and its lifted cell must be empty or already owned by this group.
+    /// column must be in range, and its lifted cell must be on the board and empty or already
+    /// owned by this group.
     /// </summary>
     public bool IsValidNearestHexGridPosByGroup()
     {
@@ -416,7 +417,7 @@ public class HexGroup : MonoBehaviour
             }
 
             hexGridPos.y += distY;
-            if (hexGridManager.hexGrid[hexGridPos.x, hexGridPos.y] != null && hexGridManager.hexGrid[hexGridPos.x, hexGridPos.y].parent != hexs.transform)
+            if (!hexGridManager.InsideHexGridByY(hexGridPos) || hexGridManager.hexGrid[hexGridPos.x, hexGridPos.y] != null && hexGridManager.hexGrid[hexGridPos.x, hexGridPos.y].parent != hexs.transform)
             {
                 return false;
             }

@@ -166,7 +166,7 @@ public class HomeManager : MonoBehaviour
             clickedParameters.Add("userScore", GameManager.Instance.ScoreMngr.LastScore);
             clickedParameters.Add("userXP", DontDestroyOnloadObject.GameCount);
 
-            // rvClicked and rvWatched are both logged before ShowRewardedVideo is called.
+            // rvClicked is logged before ShowRewardedVideo is called, rvWatched once it succeeds.
             PublishingService.Instance.LogEvent("rvClicked", clickedParameters);
 
             Dictionary<string, object> watchedParameters = new Dictionary<string, object>();
@@ -180,8 +180,6 @@ public class HomeManager : MonoBehaviour
             watchedParameters.Add("userScore", GameManager.Instance.ScoreMngr.LastScore);
             watchedParameters.Add("userXP", DontDestroyOnloadObject.GameCount);
 
-            PublishingService.Instance.LogEvent("rvWatched", watchedParameters);
-
             publishingService.ShowRewardedVideo((bool isSuccess) =>
             {
                 coinRVButton.interactable = true;
@@ -189,6 +187,7 @@ public class HomeManager : MonoBehaviour
                 {
                     // Coins are added only when the callback reports success.
                     coinManager.Coin += 25;
+                    PublishingService.Instance.LogEvent("rvWatched", watchedParameters);
                 }
             });
         }

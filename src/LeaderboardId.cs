@@ -1,6 +1,6 @@
 /*
  * Holds one leaderboard id per platform, built either from a single shared id or from separate iOS
- * and Android ids. GetId returns the Android value.
+ * and Android ids. GetId returns the value of the platform the game is built for.
  */
 using UnityEngine;
 
@@ -27,6 +27,10 @@ public struct LeaderboardId
 
 	public string GetId()
 	{
+#if UNITY_IOS
+		return mIosId;
+#else
 		return mAndroidId;
+#endif
 	}
 }

@@ -72,7 +72,7 @@ public class SettingsPanel : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape) && GameManager.Instance.PanelMngr.IsLastOpenedPopup(gameObject))
         {
             GameManager.Instance.PanelMngr.CloseSettingsPanel();
         }

@@ -47,6 +47,7 @@ public class SocialManager : MonoBehaviour
         ss.Apply();
 
         File.WriteAllBytes(screentshotPath, ss.EncodeToPNG());
+        Destroy(ss);
 
 
         string shareSubject = "Beat my score! #Up9";

@@ -87,6 +87,8 @@ public class TrashController : MonoBehaviour
 
 
                 GetNextHexGroup().GetComponent<HexGroupControl>().enabled = false;
+                // Off until the new group spawns, whose Refresh turns it back on.
+                trashButton.interactable = false;
                 StartCoroutine(MoveToTrash(0.02f));
 
 
@@ -121,6 +123,7 @@ public class TrashController : MonoBehaviour
 
         GetComponent<AudioSource>().Play();
         coinManager.Coin -= Price;
+        hexGridManager.connectionManager.RemoveNextHexGroupConnection(GetNextHexGroup());
         Destroy(GetNextHexGroup());
         Invoke("Spawn", 0.2f);
         gameObject.GetComponent<Button>().OnDeselect(null);

@@ -108,6 +108,29 @@ public class PlayTests : GameTest
     }
 
     [Fact]
+    public void AGroupHeldAboveTheTopOfTheBoardGoesBack()
+    {
+        // Turned once, the line's upper tile snaps past row 15 when the group is held as high as it goes.
+        Resume("1,2,3");
+        Run($"tap {Rotator}");
+        Run($"drag {Rotator} 1.58 9");
+        Assert.True(AtRotator(Grid.nextHexGroup.transform));
+        Assert.Equal(0, Tiles);
+    }
+
+    [Fact]
+    public void ADroppedGroupLeavesAllItsConnectorsBehindAsItRises()
+    {
+        // 5,5,5,6: tile 0 is linked to tiles 1 and 2; the group's children are its hexs, shadows and connectors.
+        Resume("5,5,5,6");
+        GameObject group = Grid.nextHexGroup;
+        Assert.Equal(4, group.transform.childCount);
+        GamePlayer.Drag(new Vector2(1.93f, -1.59f), new Vector2(1.93f, 0.5f));
+        EngineHost.Step(12);
+        Assert.Equal(2, group.transform.childCount);
+    }
+
+    [Fact]
     public void TappingTheGroupTurnsIt60DegreesClockwise()
     {
         PrefsTutorialDone();

@@ -52,6 +52,9 @@ public class PowerUpTests : GameTest
 
     static string Text(string path) => Find<Text>(path).text;
 
+    static int ReviveSecondsLeft() => (int)typeof(GameOverManager).GetField("reviveSecondsLeft", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+        .GetValue(Find<GameOverManager>("Canvas/GameOverPanel"));
+
     [Fact]
     public void GameOverKeepsAndReportsTheBestScoreAndOpensTheStarterPackFirstTime()
     {
@@ -84,6 +87,7 @@ public class PowerUpTests : GameTest
     public void ReviveWithAVideoClearsTheLowRowsAndPlayGoesOnButOnlyOnce()
     {
         ReachGameOver(("undo", 1));
+        int secondsLeft = ReviveSecondsLeft();
         TakeOutput();
 
         Run("click GameOverPanel/ReviveButton");
@@ -102,6 +106,8 @@ public class PowerUpTests : GameTest
         DropUprightInColumn3();
         Assert.True(Active("Canvas/GameOverPanel"));
         Assert.Equal("GameOver", Find<Animator>("Canvas/GameOverPanel").state);
+        // The revive countdown starts again from five, so as long after as before it shows as much.
+        Assert.Equal(secondsLeft, ReviveSecondsLeft());
         Assert.Contains("[analytics] missionFailed failType=noRevive", TakeOutput());
     }
 
@@ -162,6 +168,28 @@ public class PowerUpTests : GameTest
         Assert.True(Active("Canvas/ShopPanel"));
         Assert.Equal(10, PlayerPrefs.GetInt(CoinManager.CoinKey));
         Assert.True(Grid.nextHexGroup == after);
+    }
+
+    [Fact]
+    public void TrashTappedTwiceTakesOneGroupAndItsConnectorsGoWithIt()
+    {
+        // 5,5,5: tile 0 is linked to tiles 1 and 2.
+        LaunchStored("5,5,5", HalfBoard, ("coin", 60));
+        TakeOutput();
+        GamePlayer.Click("TrashButton");
+        EngineHost.Step();
+        GamePlayer.Click("TrashButton");
+        Run("wait 1");
+        Assert.Equal(40, PlayerPrefs.GetInt(CoinManager.CoinKey));
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(TakeOutput(), "powerUpUsed"));
+
+        // The hammer looks through the connectors for the tile's own.
+        int tiles = Tiles();
+        Run("click HammerButton");
+        Run("tap 0 5.5575");
+        Run("wait 1");
+        Assert.Equal(tiles - 1, Tiles());
+        Assert.Equal(0, PlayerPrefs.GetInt(CoinManager.CoinKey));
     }
 
     [Fact]

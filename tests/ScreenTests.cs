@@ -1,6 +1,7 @@
 // The screens around the board: shop, starter pack, purchases, home, pause, settings, skins,
 // social, leaving and coming back, layouts and the Android bridge; then the rules they rest on.
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -293,7 +294,7 @@ public class ScreenTests : GameTest
         Board((c, r) => (c, r) == (1, 0) || (c, r) == (2, 1) || (c, r) == (3, 2) || (c, r) == (3, 0) ? 0 : 4 + r % 3);
 
     [Theory]
-    [InlineData(1080, 2340, -2f, 320f, 300f, 0, 136)]
+    [InlineData(1080, 2340, -2f, 510f, 300f, 0, 136)]
     [InlineData(1125, 2436, -1.8f, 510f, 380f, 64, 200)]
     public void LayoutsOnLongScreens(int width, int height, float rotatorY, float footerY, float gameOverY, int top, int bottom)
     {
@@ -352,18 +353,37 @@ public class ScreenTests : GameTest
     // ---- the rules these screens rest on ----
 
     [Fact]
-    public void StarterPackCountdownReadsItsStoredEndTimeAndHidesAtZero()
+    public void StarterPackCountdownReadsItsStoredEndTimeInAnyRegionAndHidesAtZero()
     {
-        PrefsTutorialDone(("GameCount", 1), ("starterPackCloseCounter", 1), ("starterPackEndTime", DateTime.UtcNow.AddMinutes(330).ToString()));
+        PrefsTutorialDone(("GameCount", 1), ("starterPackCloseCounter", 1), ("starterPackEndTime", DateTime.UtcNow.AddMinutes(330).ToString(CultureInfo.InvariantCulture)));
         Launch();
         Assert.Equal("0d 05h 29m", Text("Canvas/HomePanel/StarterPackButton/TimerText"));
         Assert.True(Active("Canvas/HomePanel/StarterPackButton"));
 
         Run("quit");
-        Prefs(("starterPackEndTime", DateTime.UtcNow.AddSeconds(-1).ToString()));
+        Prefs(("starterPackEndTime", DateTime.UtcNow.AddSeconds(-1).ToString(CultureInfo.InvariantCulture)));
         Launch();
         Assert.False(Active("Canvas/HomePanel/StarterPackButton"));
         Assert.False(Active("Canvas/StarterPackPanel"));
+
+        // Set in one region, read in another.
+        Run("quit");
+        Prefs();
+        PlayerPrefs.DeleteKey("starterPackEndTime");
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Launch();
+            Run("quit");
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            Launch();
+            Assert.Equal("1d 23h 59m", Text("Canvas/HomePanel/StarterPackButton/TimerText"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
