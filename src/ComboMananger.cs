@@ -44,7 +44,7 @@ public class ComboMananger : MonoBehaviour {
         if (this.comboNumber >= mergeCount)
         {
             result = true;
-            GameObject combo = Instantiate(comboPrefab) as GameObject;
+            GameObject combo = Instantiate(comboPrefab);
             combo.transform.SetParent(this.transform);
             combo.GetComponent<ComboControl>().SetComboNumber(this.comboNumber);
             combo.transform.localScale = Vector3.one;

@@ -105,7 +105,7 @@ public class Hex : MonoBehaviour {
     {
         if (IsHexBomb())
         {
-            GameObject item = (GameObject)Instantiate(hexGridManager.hex9Bomb);
+            GameObject item = Instantiate(hexGridManager.hex9Bomb);
 
             item.transform.SetParent(transform);
             item.transform.localScale = Vector3.zero;
@@ -116,7 +116,7 @@ public class Hex : MonoBehaviour {
         }
         else
         {
-            GameObject item = (GameObject)Instantiate(hexGridManager.hexPrefabs[hexNumber - 1]);
+            GameObject item = Instantiate(hexGridManager.hexPrefabs[hexNumber - 1]);
 
             item.transform.SetParent(transform);
             item.transform.localScale = Vector3.zero;
@@ -156,7 +156,7 @@ public class Hex : MonoBehaviour {
 
     private void RefreshHexColor()
     {
-        GameObject item = (GameObject)Instantiate(hexGridManager.hexColorPrefabs[hexNumber - 1]);
+        GameObject item = Instantiate(hexGridManager.hexColorPrefabs[hexNumber - 1]);
 
         item.transform.SetParent(transform);
         item.transform.localScale = hexScale;

@@ -111,7 +111,7 @@ public class HexGridManager : MonoBehaviour
                 int number = int.Parse(hexGridColumn);
                 if (number != 0)
                 {
-                    GameObject go = (GameObject)Instantiate(hexagonPrefab);
+                    GameObject go = Instantiate(hexagonPrefab);
                     go.transform.SetParent(transform);
                     go.transform.position = GetPosition(new HexGridPos(x, y));
                     go.GetComponent<Hex>().HexNumber = number;
@@ -124,9 +124,9 @@ public class HexGridManager : MonoBehaviour
         Destroy(nextHexGroup);
         GameObject nextGroup;
         if(PlayerPrefs.GetString(PrefsHexGroupString).Split(',').Length > 3){
-            nextGroup = (GameObject)Instantiate(hexGroupPrefabs[1]);
+            nextGroup = Instantiate(hexGroupPrefabs[1]);
         }else{
-            nextGroup = (GameObject)Instantiate(hexGroupPrefabs[0]);
+            nextGroup = Instantiate(hexGroupPrefabs[0]);
         }
         nextGroup.transform.SetParent(transform);
         Spawn(nextGroup);
@@ -208,7 +208,7 @@ public class HexGridManager : MonoBehaviour
             List<GameObject> avialableHexGroups = GetAvialableHexGroups();
             if(avialableHexGroups.Count > 0)
             {
-                this.nextHexGroup = (GameObject)Instantiate(avialableHexGroups[UnityEngine.Random.Range(0, avialableHexGroups.Count)]);
+                this.nextHexGroup = Instantiate(avialableHexGroups[UnityEngine.Random.Range(0, avialableHexGroups.Count)]);
                 this.nextHexGroup.transform.SetParent(transform);
                 connectionManager.MakeNextHexGroupConnection(this.nextHexGroup);
                 this.nextHexGroup.transform.position = rotator.transform.position;
@@ -298,7 +298,7 @@ public class HexGridManager : MonoBehaviour
                 if (hexGrid[i, j] != null)
                 {
                     connectionManager.RemoveConnection(hexGrid[i, j].gameObject.GetInstanceID());
-                    Destroy((GameObject)hexGrid[i, j].gameObject);
+                    Destroy(hexGrid[i, j].gameObject);
 					hexGrid[i, j] = null;
                 }
             }
@@ -533,7 +533,7 @@ public class HexGridManager : MonoBehaviour
             {
                 if (!startHexGridPos.Equals(leftC, r) && IsHexGridPosCorrect(leftC, r))
                 {
-                    GameObject go = (GameObject)Instantiate(hex9Bomb);
+                    GameObject go = Instantiate(hex9Bomb);
                     go.transform.SetParent(transform);
                     go.transform.position = GetPosition(new HexGridPos(leftC, r));
 					go.transform.localScale = Vector3.zero;
@@ -543,7 +543,7 @@ public class HexGridManager : MonoBehaviour
 
                 if (IsHexGridPosCorrect(rightC, r))
                 {
-                    GameObject go = (GameObject)Instantiate(hex9Bomb);
+                    GameObject go = Instantiate(hex9Bomb);
                     go.transform.SetParent(transform);
                     go.transform.position = GetPosition(new HexGridPos(rightC, r));
 					go.transform.localScale = Vector3.zero;
