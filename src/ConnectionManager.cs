@@ -176,7 +176,7 @@ public class ConnectionManager : MonoBehaviour
         // columns 0,2,…,14. Each hex checks only three forward neighbours, (i, j+2), (i+1, j+1)
         // and (i+1, j-1), so every adjacent pair is tested once. For (0,1) these are (0,3), (1,2)
         // and (1,0).
-        for (int i = 0; i < 7; ++i)
+        for (int i = 0; i < HexGridManager.column; ++i)
         {
             int xPosStartIndex = 0;
 
@@ -185,7 +185,7 @@ public class ConnectionManager : MonoBehaviour
                 xPosStartIndex = 1;
             }
 
-            for (int j = xPosStartIndex; j < 16; j += 2)
+            for (int j = xPosStartIndex; j < HexGridManager.row; j += 2)
             {
                 var hexGridPos = new HexGridPos(i, j);
 

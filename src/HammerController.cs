@@ -68,9 +68,9 @@ public class HammerController : MonoBehaviour {
             bool isClicked = false;
             Vector2 mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
-            for (int c = 0; c < 7; c++)
+            for (int c = 0; c < HexGridManager.column; c++)
             {
-                for (int r = 0; r < 16; r++)
+                for (int r = 0; r < HexGridManager.row; r++)
                 {
                     if (hexGridManager.hexGrid[c, r] != null && Vector2.Distance(hexGridManager.hexGrid[c, r].position, mousePos) < 0.27f)
                     {
@@ -126,9 +126,9 @@ public class HammerController : MonoBehaviour {
 
     private void Click()
     {
-        for (int c = 0; c < 7; c++)
+        for (int c = 0; c < HexGridManager.column; c++)
         {
-            for (int r = 0; r < 16; r++)
+            for (int r = 0; r < HexGridManager.row; r++)
             {
                 if (hexGridManager.hexGrid[c, r] != null)
                 {

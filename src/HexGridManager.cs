@@ -423,7 +423,7 @@ public class HexGridManager : MonoBehaviour
                     hexNumber = hexGrid[j, i].GetComponent<Hex>().HexNumber;
                     List<HexGridPos> hexPosList = new List<HexGridPos>();
                     GetSameColorHexPos(hexNumber, new HexGridPos(j, i), hexPosList);
-                    if (hexPosList.Count >= 3)
+                    if (hexPosList.Count >= destroyCount)
                     {
                         mergeCount += 1;
                         ResetFlag(hexPosList);
@@ -464,7 +464,7 @@ public class HexGridManager : MonoBehaviour
                         AddAvailableHexNumber(GetTransformByHexGridPos(hexPosList[0]).GetComponent<Hex>().HexNumber);
 
                         if(comboManager.MakeCombo(GetTransformByHexGridPos(hexPosList[0]).transform.position)){
-                            scoreManager.Score += 10;
+                            scoreManager.Score += ComboMananger.comboScore;
                             CheckNextCoinScore(GetTransformByHexGridPos(hexPosList[0]).position);
                         }
 
@@ -526,7 +526,7 @@ public class HexGridManager : MonoBehaviour
             endR = startHexGridPos.y;
         }
 
-        int totalBombScore = 10;
+        int totalBombScore = HexBomb.bombScore;
         while (leftC >= 0 || rightC <= column - 1)
         {
             for (int r = startR; r <= endR; r++)
@@ -538,7 +538,7 @@ public class HexGridManager : MonoBehaviour
                     go.transform.position = GetPosition(new HexGridPos(leftC, r));
 					go.transform.localScale = Vector3.zero;
                     go.GetComponent<HexBomb>().StartBoom(hexGrid[leftC, r]);
-                    totalBombScore += 10;
+                    totalBombScore += HexBomb.bombScore;
                 }
 
                 if (IsHexGridPosCorrect(rightC, r))
@@ -548,7 +548,7 @@ public class HexGridManager : MonoBehaviour
                     go.transform.position = GetPosition(new HexGridPos(rightC, r));
 					go.transform.localScale = Vector3.zero;
                     go.GetComponent<HexBomb>().StartBoom(hexGrid[rightC, r]);
-                    totalBombScore += 10;
+                    totalBombScore += HexBomb.bombScore;
                 }
                 yield return new WaitForSeconds(0.02f);
             }

@@ -36,7 +36,7 @@ public class HexGridPos
 
     private bool IsInGridRange()
     {
-        if (x >= 0 && x < 7 && y >= 0 && y < 16)
+        if (x >= 0 && x < HexGridManager.column && y >= 0 && y < HexGridManager.row)
             return true;
 
         return false;

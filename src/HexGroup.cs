@@ -257,9 +257,9 @@ public class HexGroup : MonoBehaviour
     void UpdateHexGridPosition()
     {
         // clear grid
-        for (int r = 0; r < 16; r++)
+        for (int r = 0; r < HexGridManager.row; r++)
         {
-            for (int c = 0; c < 7; c++)
+            for (int c = 0; c < HexGridManager.column; c++)
             {
                 if (hexGridManager.hexGrid[c, r] != null)
                 {
@@ -288,9 +288,9 @@ public class HexGroup : MonoBehaviour
     /// </summary>
     public HexGridPos GetNearestHexGridPosition(Vector2 v)
     {
-        int x = Mathf.RoundToInt(v.x / 0.64173f);
-        float tempFloat = v.y / 0.3705f;
-        int y = Mathf.RoundToInt(v.y / 0.3705f);
+        int x = Mathf.RoundToInt(v.x / HexGridManager.xStep);
+        float tempFloat = v.y / HexGridManager.yStepHalf;
+        int y = Mathf.RoundToInt(v.y / HexGridManager.yStepHalf);
 
         if ((x % 2 == 0 && y % 2 == 0) || (x % 2 != 0 && y % 2 != 0))
         {
@@ -345,7 +345,7 @@ public class HexGroup : MonoBehaviour
         HexGridPos hexGridPos = GetNearestHexGridPosition(hexs.transform.GetChild(0).position);
         hexGridPos.y += GetDistY();
 
-        return new Vector3(hexGridPos.x * 0.64173f, hexGridPos.y * 0.3705f, 0);
+        return new Vector3(hexGridPos.x * HexGridManager.xStep, hexGridPos.y * HexGridManager.yStepHalf, 0);
     }
 
     bool IsValidHexGridPosByGroup()

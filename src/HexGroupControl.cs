@@ -240,13 +240,13 @@ public class HexGroupControl : MonoBehaviour
     /// </summary>
     public float GetFilledRowCount()
     {
-        for (int r = 0; r < 16; r++)
+        for (int r = 0; r < HexGridManager.row; r++)
         {
-            for (int c = 0; c < 7; c++)
+            for (int c = 0; c < HexGridManager.column; c++)
             {
                 if (hexGridManager.hexGrid[c, r] != null)
                 {
-                   return  16 - r;
+                   return  HexGridManager.row - r;
                 }
             }
         }
@@ -266,11 +266,11 @@ public class HexGroupControl : MonoBehaviour
         List<int> columns = new List<int>();
         for (int i = 0; i < hexGroup.orderedChildren.Count; i++)
         {
-            int x = Mathf.RoundToInt(hexGroup.orderedChildren[i].position.x / 0.64173f);
+            int x = Mathf.RoundToInt(hexGroup.orderedChildren[i].position.x / HexGridManager.xStep);
             if(!columns.Contains(x)){
                 columns.Add(x);
                 int topY = hexGridManager.GetStartRowByColumn(x);
-                for (int y = 0; y < 16; y++)
+                for (int y = 0; y < HexGridManager.row; y++)
                 {
                     if (hexGridManager.hexGrid[x, y] != null)
                     {
@@ -293,6 +293,6 @@ public class HexGroupControl : MonoBehaviour
 
         // Turns the winning row into a world y and adds the tile's offset back. Example:
         // availableY 13 and offset 0.37 give maxHexY - 2*0.3705 + 0.37.
-        return maxHexY - ((16 - availableY - 1) * 0.3705f) + topChildDist;
+        return maxHexY - ((HexGridManager.row - availableY - 1) * HexGridManager.yStepHalf) + topChildDist;
     }
 }

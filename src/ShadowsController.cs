@@ -91,7 +91,7 @@ public class ShadowsController : MonoBehaviour
                 }
             }
             
-            hexShadow.transform.position = new Vector3(columnNumber * 0.64173f, rowNumber * 0.3705f, 0);
+            hexShadow.transform.position = new Vector3(columnNumber * HexGridManager.xStep, rowNumber * HexGridManager.yStepHalf, 0);
 
             int ttt = 0;
             for (int i = 0; i < hexShadows.Length; i++)
@@ -104,7 +104,7 @@ public class ShadowsController : MonoBehaviour
                     }
                 }
             }
-            hexShadow.transform.position -= new Vector3(0, ttt * 0.741f, 0);
+            hexShadow.transform.position -= new Vector3(0, ttt * HexGridManager.yStep, 0);
         }
 
         ResetPlaced();

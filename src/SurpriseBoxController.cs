@@ -50,7 +50,7 @@ public class SurpriseBoxController : MonoBehaviour
     {
         var value = (((int) GetFillPercent(score)) / 10) * 10f;
         var positionY = value / 100 * maxPositionY;
-        mask.anchoredPosition = new Vector3( mask.anchoredPosition.x, -140 + positionY );
+        mask.anchoredPosition = new Vector3( mask.anchoredPosition.x, -maxPositionY + positionY );
         surpriseBoxActive.anchoredPosition = new Vector3( surpriseBoxActive.anchoredPosition.x, maxPositionY - positionY );
 
         if (positionY >= maxPositionY)

@@ -315,7 +315,7 @@ public class TrashController : MonoBehaviour
 
     HexGridPos GetHexPlacePos(HexGridManager.PatternAndColumn patternAndColumn)
     {
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < HexGridManager.row; i++)
         {
             if (hexGridManager.hexGrid[patternAndColumn.column, i] != null)
             {

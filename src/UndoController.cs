@@ -15,7 +15,7 @@ public class UndoController : MonoBehaviour
     public Image hexBtnBg;
     public Button undoButton;
 
-    int[,] savedHexGrid = new int[7, 16];
+    int[,] savedHexGrid = new int[HexGridManager.column, HexGridManager.row];
     HexGroupStore savedNextHexGroup = new HexGroupStore();
 
     CoinManager coinManager;
@@ -105,9 +105,9 @@ public class UndoController : MonoBehaviour
     public void UpdateHexGrid(Transform[,] hexGrid, GameObject nextHexGroup)
     {
 
-        for (int i = 0; i < 7; i++)
+        for (int i = 0; i < HexGridManager.column; i++)
         {
-            for (int j = 0; j < 16; j++)
+            for (int j = 0; j < HexGridManager.row; j++)
             {
 
                 if (hexGrid[i, j] != null)
@@ -212,9 +212,9 @@ public class UndoController : MonoBehaviour
             Destroy(hexGridManager.transform.GetChild(i).gameObject);
         }
 
-        for (int i = 0; i < 7; i++)
+        for (int i = 0; i < HexGridManager.column; i++)
         {
-            for (int j = 0; j < 16; j++)
+            for (int j = 0; j < HexGridManager.row; j++)
             {
                 if (savedHexGrid[i, j] > 0)
                 {
