@@ -11,7 +11,7 @@ public class DontDestroyOnloadObject :MonoBehaviour
     static DontDestroyOnloadObject Instance;
     const string KeyGameCount = "GameCount";
 
-    static bool isSeasonStart = true;
+    static bool isSessionStart = true;
     public static bool isMissionTutorial = false;
 
     /// <summary>
@@ -48,9 +48,9 @@ public class DontDestroyOnloadObject :MonoBehaviour
 
         // The flag is static, so it survives scene loads and resets only when the app restarts;
         // this limits gameStarted and clientDevice to once per launch.
-        if (isSeasonStart)
+        if (isSessionStart)
         {
-            isSeasonStart = false;
+            isSessionStart = false;
             PublishingService.Instance.LogEvent("gameStarted", null);
 
             Dictionary<string, object> clientDeviceParam = new Dictionary<string, object>();

@@ -72,7 +72,7 @@ public class GameOverManager : MonoBehaviour
 
         // Filled with the revive outcome first and the shared player fields after, then sent as
         // missionFailed below.
-        Dictionary<string, object> eventNameThree = new Dictionary<string, object>();
+        Dictionary<string, object> missionFailedParameters = new Dictionary<string, object>();
 
         // Revive is offered only when isReviveRequested is false and a rewarded video is ready;
         // the trigger picks which animation the Animator plays.
@@ -80,46 +80,46 @@ public class GameOverManager : MonoBehaviour
         {
             GetComponent<Animator>().SetTrigger("GameOverRevive");
 
-            Dictionary<string, object> vParametersFour = new Dictionary<string, object>();
-            vParametersFour.Add("rvOrigin", "GameOverScreen");
-            vParametersFour.Add("rvType", "Revive");
-            vParametersFour.Add("skinName", SkinManager.Instance.SelectedSkinData.skinName);
-            vParametersFour.Add("softCurrencyBalance", coinManager.Coin);
-            vParametersFour.Add("userLevel", GameManager.Instance.ScoreMngr.GetBestScore());
-            vParametersFour.Add("userScore", GameManager.Instance.ScoreMngr.LastScore);
-            vParametersFour.Add("userXP", DontDestroyOnloadObject.GameCount);
+            Dictionary<string, object> rvImpressionParameters = new Dictionary<string, object>();
+            rvImpressionParameters.Add("rvOrigin", "GameOverScreen");
+            rvImpressionParameters.Add("rvType", "Revive");
+            rvImpressionParameters.Add("skinName", SkinManager.Instance.SelectedSkinData.skinName);
+            rvImpressionParameters.Add("softCurrencyBalance", coinManager.Coin);
+            rvImpressionParameters.Add("userLevel", GameManager.Instance.ScoreMngr.GetBestScore());
+            rvImpressionParameters.Add("userScore", GameManager.Instance.ScoreMngr.LastScore);
+            rvImpressionParameters.Add("userXP", DontDestroyOnloadObject.GameCount);
             // rvImpression is logged here because the revive offer is being shown, not when it is
             // clicked.
-            PublishingService.Instance.LogEvent("rvImpression", vParametersFour);
+            PublishingService.Instance.LogEvent("rvImpression", rvImpressionParameters);
 
-            eventNameThree.Add("failType", "revive");
+            missionFailedParameters.Add("failType", "revive");
         }
         else
         {
             GetComponent<Animator>().SetTrigger("GameOver");
-            eventNameThree.Add("failType", "noRevive");
+            missionFailedParameters.Add("failType", "noRevive");
         }
 
-        eventNameThree.Add("isTutorial", DontDestroyOnloadObject.isMissionTutorial);
+        missionFailedParameters.Add("isTutorial", DontDestroyOnloadObject.isMissionTutorial);
         // The int cast truncates the duration, e.g. 12.9 becomes 12.
-        eventNameThree.Add("missionDuration", (int)GameManager.Instance.MissionDuration);
+        missionFailedParameters.Add("missionDuration", (int)GameManager.Instance.MissionDuration);
         // missionID and missionName both carry the game count as a string, while userXP sends it
         // as a number.
-        eventNameThree.Add("missionID", DontDestroyOnloadObject.GameCount.ToString());
-        eventNameThree.Add("missionName", DontDestroyOnloadObject.GameCount.ToString());
-        eventNameThree.Add("skinName", SkinManager.Instance.SelectedSkinData.skinName);
-        eventNameThree.Add("softCurrencyBalance", coinManager.Coin);
-        eventNameThree.Add("undoBalance", UndoController.UndoQty());
+        missionFailedParameters.Add("missionID", DontDestroyOnloadObject.GameCount.ToString());
+        missionFailedParameters.Add("missionName", DontDestroyOnloadObject.GameCount.ToString());
+        missionFailedParameters.Add("skinName", SkinManager.Instance.SelectedSkinData.skinName);
+        missionFailedParameters.Add("softCurrencyBalance", coinManager.Coin);
+        missionFailedParameters.Add("undoBalance", UndoController.UndoQty());
         // Fill percent is computed from the current Score, not LastScore.
-        eventNameThree.Add("surpriseBoxStatus", surpriseBoxController.GetFillPercent(GameManager.Instance.ScoreMngr.Score));
-        eventNameThree.Add("userLevel", GameManager.Instance.ScoreMngr.GetBestScore());
-        eventNameThree.Add("userScore", GameManager.Instance.ScoreMngr.LastScore);
-        eventNameThree.Add("userXP", DontDestroyOnloadObject.GameCount);
+        missionFailedParameters.Add("surpriseBoxStatus", surpriseBoxController.GetFillPercent(GameManager.Instance.ScoreMngr.Score));
+        missionFailedParameters.Add("userLevel", GameManager.Instance.ScoreMngr.GetBestScore());
+        missionFailedParameters.Add("userScore", GameManager.Instance.ScoreMngr.LastScore);
+        missionFailedParameters.Add("userXP", DontDestroyOnloadObject.GameCount);
 
         // When isReviveClosed is set, missionFailed is skipped even though its data was built.
         if (!GameManager.Instance.isReviveClosed)
         {
-            PublishingService.Instance.LogEvent("missionFailed", eventNameThree);
+            PublishingService.Instance.LogEvent("missionFailed", missionFailedParameters);
         }
 
         // Ticks reviveSecondsLeft down once per real second from 5; its value at click time is
@@ -209,16 +209,16 @@ public class GameOverManager : MonoBehaviour
             // check passes.
             if (PublishingService.Instance.IsRewardedVideoAvailable())
             {
-                Dictionary<string, object> vParametersFour = new Dictionary<string, object>();
-                vParametersFour.Add("reviveSecondsLeft", reviveSecondsLeft);
-                vParametersFour.Add("rvOrigin", "GameOverScreen");
-                vParametersFour.Add("rvType", "Revive");
-                vParametersFour.Add("skinName", SkinManager.Instance.SelectedSkinData.skinName);
-                vParametersFour.Add("softCurrencyBalance", coinManager.Coin);
-                vParametersFour.Add("userLevel", GameManager.Instance.ScoreMngr.GetBestScore());
-                vParametersFour.Add("userScore", GameManager.Instance.ScoreMngr.LastScore);
-                vParametersFour.Add("userXP", DontDestroyOnloadObject.GameCount);
-                PublishingService.Instance.LogEvent("rvClicked", vParametersFour);
+                Dictionary<string, object> rvClickedParameters = new Dictionary<string, object>();
+                rvClickedParameters.Add("reviveSecondsLeft", reviveSecondsLeft);
+                rvClickedParameters.Add("rvOrigin", "GameOverScreen");
+                rvClickedParameters.Add("rvType", "Revive");
+                rvClickedParameters.Add("skinName", SkinManager.Instance.SelectedSkinData.skinName);
+                rvClickedParameters.Add("softCurrencyBalance", coinManager.Coin);
+                rvClickedParameters.Add("userLevel", GameManager.Instance.ScoreMngr.GetBestScore());
+                rvClickedParameters.Add("userScore", GameManager.Instance.ScoreMngr.LastScore);
+                rvClickedParameters.Add("userXP", DontDestroyOnloadObject.GameCount);
+                PublishingService.Instance.LogEvent("rvClicked", rvClickedParameters);
             }
 
             // Passes the seconds still left, e.g. a tap two seconds after enable gives 3;

@@ -80,8 +80,8 @@ public class HammerController : MonoBehaviour {
                         clicked = false;
                         ClearX();
 
-                        Vector2 vector2 = Camera.main.WorldToScreenPoint(new Vector2(hexGridManager.hexGrid[c, r].position.x + 0.5f, hexGridManager.hexGrid[c, r].position.y + 0.4f));
-                        hammerPositionAnim.GetComponent<RectTransform>().position = new Vector2(vector2.x, vector2.y);
+                        Vector2 screenPosition = Camera.main.WorldToScreenPoint(new Vector2(hexGridManager.hexGrid[c, r].position.x + 0.5f, hexGridManager.hexGrid[c, r].position.y + 0.4f));
+                        hammerPositionAnim.GetComponent<RectTransform>().position = new Vector2(screenPosition.x, screenPosition.y);
                         
                         StartCoroutine(MoveTargetPosition(c, r));
                         isClicked = true;
@@ -96,24 +96,24 @@ public class HammerController : MonoBehaviour {
                         // Logs a game event with the given parameters
                         PublishingService.Instance.LogEvent("powerUpUsed", parameters);
 
-                        Dictionary<string, object> parameters1 = new Dictionary<string, object>();
-                        parameters1.Add("isInitiator", true);
-                        parameters1.Add("missionID", DontDestroyOnloadObject.GameCount.ToString());
-                        parameters1.Add("missionName", DontDestroyOnloadObject.GameCount.ToString());
-                        parameters1.Add("platform", "ANDROID");
-                        parameters1.Add("productID", "hammer");
-                        parameters1.Add("productsReceived", new Dictionary<string, object> { { "items", new Dictionary<string, object>[] { new Dictionary<string, object> { { "item", new Dictionary<string, object> { { "itemAmount", 1 }, { "itemName", "Hex Removed" }, { "itemType", "Hex Removed" } } } } } } });
-                        parameters1.Add("productsSpent", new Dictionary<string, object> { { "virtualCurrencies", new Dictionary<string, object>[] { new Dictionary<string, object> { { "virtualCurrency", new Dictionary<string, object> { { "virtualCurrencyAmount", PRICE }, { "virtualCurrencyName", "Coin" }, { "virtualCurrencyType", "COIN" } } } } } } });
-                        parameters1.Add("transactionName", "Purchasing hammer");
-                        parameters1.Add("transactionType", "TRADE");
-                        parameters1.Add("shopSource", "MainScreen");
-                        parameters1.Add("shopSourceType", "HammerButton");
-                        parameters1.Add("skinName", SkinManager.Instance.SelectedSkinData.skinName);
-                        parameters1.Add("userLevel", GameManager.Instance.ScoreMngr.GetBestScore());
-                        parameters1.Add("userScore", GameManager.Instance.ScoreMngr.LastScore);
-                        parameters1.Add("userXP", DontDestroyOnloadObject.GameCount);
+                        Dictionary<string, object> transactionParameters = new Dictionary<string, object>();
+                        transactionParameters.Add("isInitiator", true);
+                        transactionParameters.Add("missionID", DontDestroyOnloadObject.GameCount.ToString());
+                        transactionParameters.Add("missionName", DontDestroyOnloadObject.GameCount.ToString());
+                        transactionParameters.Add("platform", "ANDROID");
+                        transactionParameters.Add("productID", "hammer");
+                        transactionParameters.Add("productsReceived", new Dictionary<string, object> { { "items", new Dictionary<string, object>[] { new Dictionary<string, object> { { "item", new Dictionary<string, object> { { "itemAmount", 1 }, { "itemName", "Hex Removed" }, { "itemType", "Hex Removed" } } } } } } });
+                        transactionParameters.Add("productsSpent", new Dictionary<string, object> { { "virtualCurrencies", new Dictionary<string, object>[] { new Dictionary<string, object> { { "virtualCurrency", new Dictionary<string, object> { { "virtualCurrencyAmount", PRICE }, { "virtualCurrencyName", "Coin" }, { "virtualCurrencyType", "COIN" } } } } } } });
+                        transactionParameters.Add("transactionName", "Purchasing hammer");
+                        transactionParameters.Add("transactionType", "TRADE");
+                        transactionParameters.Add("shopSource", "MainScreen");
+                        transactionParameters.Add("shopSourceType", "HammerButton");
+                        transactionParameters.Add("skinName", SkinManager.Instance.SelectedSkinData.skinName);
+                        transactionParameters.Add("userLevel", GameManager.Instance.ScoreMngr.GetBestScore());
+                        transactionParameters.Add("userScore", GameManager.Instance.ScoreMngr.LastScore);
+                        transactionParameters.Add("userXP", DontDestroyOnloadObject.GameCount);
                         // Logs a game event with the given parameters
-                        PublishingService.Instance.LogEvent("transaction", parameters1);
+                        PublishingService.Instance.LogEvent("transaction", transactionParameters);
 
                     }
                 }

@@ -289,12 +289,12 @@ public class HexGroup : MonoBehaviour
     public HexGridPos GetNearestHexGridPosition(Vector2 v)
     {
         int x = Mathf.RoundToInt(v.x / HexGridManager.xStep);
-        float tempFloat = v.y / HexGridManager.yStepHalf;
+        float unroundedY = v.y / HexGridManager.yStepHalf;
         int y = Mathf.RoundToInt(v.y / HexGridManager.yStepHalf);
 
         if ((x % 2 == 0 && y % 2 == 0) || (x % 2 != 0 && y % 2 != 0))
         {
-            if (tempFloat > y)
+            if (unroundedY > y)
             {
                 y += 1;
             }

@@ -71,14 +71,14 @@ public class ShadowsController : MonoBehaviour
 
     public void PlaceShadows()
     {
-        for (int hexNumber = 0; hexNumber < hexGroup.orderedChildren.Count; hexNumber++)
+        for (int childIndex = 0; childIndex < hexGroup.orderedChildren.Count; childIndex++)
         {
-            GameObject hexShadow = FindNotPlacedHexShadow(hexGroup.orderedChildren[hexNumber].GetComponent<Hex>().HexNumber);
+            GameObject hexShadow = FindNotPlacedHexShadow(hexGroup.orderedChildren[childIndex].GetComponent<Hex>().HexNumber);
             
             hexShadow.GetComponent<HexShadow>().IsPlaced = true;
             hexShadow.SetActive(true);
 
-            HexGridPos curHexGridPos = hexGroup.GetNearestHexGridPosition(hexGroup.orderedChildren[hexNumber].position);
+            HexGridPos curHexGridPos = hexGroup.GetNearestHexGridPosition(hexGroup.orderedChildren[childIndex].position);
             int columnNumber = curHexGridPos.x;
             int startRow = hexGridManager.GetStartRowByColumn(columnNumber);
 
@@ -93,18 +93,18 @@ public class ShadowsController : MonoBehaviour
             
             hexShadow.transform.position = new Vector3(columnNumber * HexGridManager.xStep, rowNumber * HexGridManager.yStepHalf, 0);
 
-            int ttt = 0;
+            int topShadowCount = 0;
             for (int i = 0; i < hexShadows.Length; i++)
             {
                 if (hexShadow != hexShadows[i] && hexShadows[i].GetComponent<HexShadow>().IsPlaced)
                 {
                     if (Mathf.Abs(hexShadow.transform.position.x - hexShadows[i].transform.position.x) < 0.1f)
                     {
-                        ttt++;
+                        topShadowCount++;
                     }
                 }
             }
-            hexShadow.transform.position -= new Vector3(0, ttt * HexGridManager.yStep, 0);
+            hexShadow.transform.position -= new Vector3(0, topShadowCount * HexGridManager.yStep, 0);
         }
 
         ResetPlaced();

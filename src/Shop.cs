@@ -65,8 +65,8 @@ public class Shop : MonoBehaviour {
         coinPack0Button.interactable = false;
         ShopClicked("25coins", 0);    //fake item
 
-        var item = PublishingService.Instance;
-        if (item.IsRewardedVideoAvailable())
+        var publishingService = PublishingService.Instance;
+        if (publishingService.IsRewardedVideoAvailable())
         {
             var dicRVClickedEvent = new Dictionary<string, object>();
             dicRVClickedEvent.Add("reviveSecondsLeft", 0);
@@ -79,7 +79,7 @@ public class Shop : MonoBehaviour {
             dicRVClickedEvent.Add("userXP", DontDestroyOnloadObject.GameCount);
             PublishingService.Instance.LogEvent("rvClicked", dicRVClickedEvent);
 
-            item.ShowRewardedVideo((isSuccess) =>
+            publishingService.ShowRewardedVideo((isSuccess) =>
             {
                 coinPack0Button.interactable = true;
 

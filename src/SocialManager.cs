@@ -42,12 +42,12 @@ public class SocialManager : MonoBehaviour
 
         yield return new WaitForEndOfFrame();
 
-        Texture2D ss = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-        ss.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
-        ss.Apply();
+        Texture2D screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+        screenshot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+        screenshot.Apply();
 
-        File.WriteAllBytes(screentshotPath, ss.EncodeToPNG());
-        Destroy(ss);
+        File.WriteAllBytes(screentshotPath, screenshot.EncodeToPNG());
+        Destroy(screenshot);
 
 
         string shareSubject = "Beat my score! #Up9";

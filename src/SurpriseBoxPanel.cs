@@ -75,16 +75,16 @@ public class SurpriseBoxPanel : MonoBehaviour
                     isSuccessVideo = false;
                 }
 
-                Dictionary<string, object> paramDictionary2 = new Dictionary<string, object>();
-                paramDictionary2.Add("rvOrigin", "MainScreen");
-                paramDictionary2.Add("rvType", "SurpriseBox");
-                paramDictionary2.Add("reviveSecondsLeft", 0);
-                paramDictionary2.Add("skinName", SkinManager.Instance.SelectedSkinData.skinName);
-                paramDictionary2.Add("softCurrencyBalance", coinManager.Coin);
-                paramDictionary2.Add("userLevel", GameManager.Instance.ScoreMngr.GetBestScore());
-                paramDictionary2.Add("userScore", GameManager.Instance.ScoreMngr.LastScore);
-                paramDictionary2.Add("userXP", DontDestroyOnloadObject.GameCount);
-                PublishingService.Instance.LogEvent("rvWatched", paramDictionary2);
+                Dictionary<string, object> watchedParamDictionary = new Dictionary<string, object>();
+                watchedParamDictionary.Add("rvOrigin", "MainScreen");
+                watchedParamDictionary.Add("rvType", "SurpriseBox");
+                watchedParamDictionary.Add("reviveSecondsLeft", 0);
+                watchedParamDictionary.Add("skinName", SkinManager.Instance.SelectedSkinData.skinName);
+                watchedParamDictionary.Add("softCurrencyBalance", coinManager.Coin);
+                watchedParamDictionary.Add("userLevel", GameManager.Instance.ScoreMngr.GetBestScore());
+                watchedParamDictionary.Add("userScore", GameManager.Instance.ScoreMngr.LastScore);
+                watchedParamDictionary.Add("userXP", DontDestroyOnloadObject.GameCount);
+                PublishingService.Instance.LogEvent("rvWatched", watchedParamDictionary);
             });
         }
         else

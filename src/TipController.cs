@@ -135,11 +135,11 @@ public class TipController : MonoBehaviour
 
     private void Tip2()
     {
-        foreach (GameObject hexStep in GameObject.FindGameObjectsWithTag("HexGroup"))
+        foreach (GameObject hexGroup in GameObject.FindGameObjectsWithTag("HexGroup"))
         {
-            if (hexStep.transform.position.y < -1.5f)
+            if (hexGroup.transform.position.y < -1.5f)
             {
-                Destroy(hexStep); 
+                Destroy(hexGroup); 
             } 
         }
         

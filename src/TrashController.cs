@@ -221,11 +221,11 @@ public class TrashController : MonoBehaviour
                 {
                     for (int i = 0; i < nearestHexs.Count; i++)
                     {
-                        List<HexGridPos> nearestHexs2 = GetNearestHexs(nearestHexs[i].y, nearestHexs[i].x);
-                        for (int j = 0; j < nearestHexs2.Count; j++)
+                        List<HexGridPos> secondNearestHexs = GetNearestHexs(nearestHexs[i].y, nearestHexs[i].x);
+                        for (int j = 0; j < secondNearestHexs.Count; j++)
                         {
                             if (hexGridManager.hexGrid[nearestHexs[i].x, nearestHexs[i].y].GetComponent<Hex>().HexNumber ==
-                            hexGridManager.hexGrid[nearestHexs2[j].x, nearestHexs2[j].y].GetComponent<Hex>().HexNumber)
+                            hexGridManager.hexGrid[secondNearestHexs[j].x, secondNearestHexs[j].y].GetComponent<Hex>().HexNumber)
                             {
                                 matchNumber = hexGridManager.hexGrid[nearestHexs[i].x, nearestHexs[i].y].GetComponent<Hex>().HexNumber;
                                 break;

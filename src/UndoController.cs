@@ -153,10 +153,10 @@ public class UndoController : MonoBehaviour
             else
             {
                 undoButton.interactable = false;
-                var videoAd = PublishingService.Instance;
-                if (videoAd.IsRewardedVideoAvailable())
+                var publishingService = PublishingService.Instance;
+                if (publishingService.IsRewardedVideoAvailable())
                 {
-                    Dictionary<string, object> eventParams1 = new Dictionary<string, object>
+                    Dictionary<string, object> eventParamsRvClicked = new Dictionary<string, object>
                 {
                     { "reviveSecondsLeft", 0 },
                     { "rvOrigin", "MainScreen" },
@@ -168,8 +168,8 @@ public class UndoController : MonoBehaviour
                     { "userXP", DontDestroyOnloadObject.GameCount }
 
                 };
-                    PublishingService.Instance.LogEvent("rvClicked", eventParams1);
-                    videoAd.ShowRewardedVideo(isSuccess =>
+                    PublishingService.Instance.LogEvent("rvClicked", eventParamsRvClicked);
+                    publishingService.ShowRewardedVideo(isSuccess =>
                     {
                         undoButton.interactable = true;
                         if (isSuccess)
@@ -180,7 +180,7 @@ public class UndoController : MonoBehaviour
                             Refresh();
 
                         }
-                        Dictionary<string, object> eventParams2 = new Dictionary<string, object>
+                        Dictionary<string, object> eventParamsRvWatched = new Dictionary<string, object>
                         {
                             { "rvOrigin", "MainScreen" },
                             { "rvType", "Undo" },
@@ -191,7 +191,7 @@ public class UndoController : MonoBehaviour
                             { "userScore", GameManager.Instance.ScoreMngr.LastScore },
                             { "userXP", DontDestroyOnloadObject.GameCount }
                         };
-                        PublishingService.Instance.LogEvent("rvWatched", eventParams2);
+                        PublishingService.Instance.LogEvent("rvWatched", eventParamsRvWatched);
                     });
                 }
                 else
