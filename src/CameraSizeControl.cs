@@ -8,8 +8,7 @@ public class CameraSizeControl : MonoBehaviour
 {
     void Awake()
     {
-        var longScreen = IsLongScreen();
-        if (longScreen)
+        if (IsLongScreen())
         {
             Camera.main.orthographicSize = 6;
             var pos = Camera.main.transform.position;

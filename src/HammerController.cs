@@ -81,7 +81,7 @@ public class HammerController : MonoBehaviour {
                         ClearX();
 
                         Vector2 screenPosition = Camera.main.WorldToScreenPoint(new Vector2(hexGridManager.hexGrid[c, r].position.x + 0.5f, hexGridManager.hexGrid[c, r].position.y + 0.4f));
-                        hammerPositionAnim.GetComponent<RectTransform>().position = new Vector2(screenPosition.x, screenPosition.y);
+                        hammerPositionAnim.GetComponent<RectTransform>().position = screenPosition;
                         
                         StartCoroutine(MoveTargetPosition(c, r));
                         isClicked = true;

@@ -280,9 +280,7 @@ public class HexGridManager : MonoBehaviour
 
     public HexGridPos GetHexGridPosition(Vector2 v)
     {
-        HexGridPos hgp = new HexGridPos(Mathf.RoundToInt(v.x / xStep), Mathf.RoundToInt(v.y / yStepHalf));
-
-        return hgp;
+        return new HexGridPos(Mathf.RoundToInt(v.x / xStep), Mathf.RoundToInt(v.y / yStepHalf));
     }
 
     public void StartDeleteHexs(){

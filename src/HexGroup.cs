@@ -232,9 +232,7 @@ public class HexGroup : MonoBehaviour
     Vector3 GetAvailablePos(Vector3 pos, int topHexCount)
     {
         HexGridPos hexGridPos = hexGridManager.GetHexGridPosition(pos);
-        int startRow = 0;
-
-        startRow = hexGridManager.GetStartRowByColumn(hexGridPos.x);
+        int startRow = hexGridManager.GetStartRowByColumn(hexGridPos.x);
 
         for(; startRow >= 0; startRow -= 2)
         {

@@ -102,15 +102,11 @@ public class TipController : MonoBehaviour
     }
     
     Vector3 GetScreenPosition(Vector3 worldGameObject, Canvas canvas) {
-        Vector3 pos;
- 
         float width = canvas.GetComponent<RectTransform> ().sizeDelta.x;
         float height = canvas.GetComponent<RectTransform> ().sizeDelta.y;
         float x = Camera.main.WorldToScreenPoint (worldGameObject).x / Screen.width;
         float y = Camera.main.WorldToScreenPoint (worldGameObject).y / Screen.height;
-        pos = new Vector3(width * x - width / 2, y * height - height / 2 + 1490f);
- 
-        return pos;
+        return new Vector3(width * x - width / 2, y * height - height / 2 + 1490f);
     }
  
     private void Tip1()

@@ -187,8 +187,7 @@ public class TrashController : MonoBehaviour
 
     void Spawn()
     {
-        GameObject tmpNextHexGroup = CreateNextHexGroup();
-        hexGridManager.Spawn(tmpNextHexGroup);
+        hexGridManager.Spawn(CreateNextHexGroup());
 
     }
 
@@ -202,8 +201,7 @@ public class TrashController : MonoBehaviour
 
         if (avialablesHexGroups.Count > 0)
         {
-            GameObject selecetdHexGroup = null;
-            selecetdHexGroup = avialablesHexGroups[Random.Range(0, avialablesHexGroups.Count)];
+            GameObject selecetdHexGroup = avialablesHexGroups[Random.Range(0, avialablesHexGroups.Count)];
 
             patternAndColumn = hexGridManager.GetAvialableSpacePosition(selecetdHexGroup);
 
